@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+using PELDEBEX.Client.Framework.Business;
+using PELDEBEX.Client.Framework.DragDrop;
+using PELDEBEX.Client.Framework.Entity.EntityPanel.Types;
+using PELDEBEX.Client.Framework.Windows.ListView;
+using PELDEBEX.Client.Icon;
+
+namespace PELDEBEX.Client.Framework.Entity.EntityPanel.Types
+{
+    public enum ItemType
+    {
+        ItemFile,
+        ItemEmail,
+        ItemTask,
+        ItemSchedule,
+        ItemNote,
+        ItemScan,
+        ItemObject,
+        ItemWebPage
+    }
+
+    /// <summary>
+    /// Which commands of a panel's context menu are enabled.
+    /// </summary>
+    public class PanelMenus
+    {
+        public bool NewEmail { get; set; }
+        public bool NewAppointment { get; set; }
+        public bool NewNote { get; set; }
+        public bool NewOpportunity { get; set; }
+        public bool NewBulkEmail { get; set; }
+        public bool NewLetter { get; set; }
+        public bool NewPhoneCall { get; set; }
+        public bool NewTask { get; set; }
+        public bool NewTaskWorkflow { get; set; }
+        public bool ShowMap { get; set; }
+        public bool ShowWebsite { get; set; }
+        public bool ShowSummary { get; set; }
+        public bool BulkEmailAnalytics { get; set; }
+        public bool EnableDisable { get; set; }
+        public bool ShowDisabled { get; set; }
+        public bool Add { get; set; }
+        public bool Edit { get; set; }
+        public bool EditStatus { get; set; }
+        public bool EditPercentComplete { get; set; }
+        public bool Delete { get; set; }
+        public bool Cut { get; set; }
+        public bool Copy { get; set; }
+        public bool CopyDetails { get; set; }
+        public bool CopyEmailAddress { get; set; }
+        public bool Paste { get; set; }
+        public bool PrintDetails { get; set; }
+        public bool AddToProject { get; set; }
+    }
+}
+
+namespace PELDEBEX.Client.Framework.Windows.ListView
+{
+    using PELDEBEX.Client.Framework.Entity.EntityPanel;
+
+    public class CtrlListView : System.Windows.Forms.ListView
+    {
+        /// <summary>
+        /// The bind items of the selected rows.
+        /// </summary>
+        public IList<IListViewBindItem> SelectedEntities =>
+            SelectedItems.Cast<ListViewItem>().Select(i => (IListViewBindItem)i.Tag).ToList();
+    }
+}
+
+namespace PELDEBEX.Client.Framework.Entity.EntityPanel
+{
+    /// <summary>
+    /// A row of a panel's list.
+    /// </summary>
+    public interface IListViewBindItem
+    {
+        string Text { get; }
+        int ImageIndex { get; }
+        IEntityItem Entity { get; set; }
+    }
+
+    public abstract class EntityBindItem<T> : IListViewBindItem where T : IEntityItem
+    {
+        public T EntityItem { get; set; }
+
+        public abstract string Text { get; }
+
+        public abstract int ImageIndex { get; }
+
+        public IEntityItem Entity
+        {
+            get => EntityItem;
+            set => EntityItem = (T)value;
+        }
+    }
+
+    public abstract class EntityComparer : IComparer<IListViewBindItem>
+    {
+        public SortOrder SortOrder { get; set; }
+        public bool ShowTypeOptions { get; set; }
+        public bool ShowType { get; set; }
+        public bool SortByType { get; set; }
+
+        public abstract int Compare(IListViewBindItem x, IListViewBindItem y);
+
+        public abstract void SaveConfig();
+    }
+
+    /// <summary>
+    /// A tool bar button that stays pressed while Down.
+    /// </summary>
+    public class PanelToolButton : ToolStripButton
+    {
+        public PanelToolButton(string text) : base(text)
+        {
+        }
+
+        public bool Down
+        {
+            get => Checked;
+            set => Checked = value;
+        }
+    }
+
+    /// <summary>
+    /// A panel that lists the entities of a parent entity, with sort buttons and a context menu.
+    /// </summary>
+    public abstract class CtrlEntityListViewPanel<T> : UserControl where T : IEntityItem
+    {
+        protected readonly PanelToolButton m_mnuSortName = new PanelToolButton("Name");
+        protected readonly PanelToolButton m_mnuSortType = new PanelToolButton("Type");
+        protected readonly PanelToolButton m_mnuSortAsc = new PanelToolButton("A-Z");
+        protected readonly PanelToolButton m_mnuSortDsc = new PanelToolButton("Z-A");
+        protected readonly PanelToolButton m_mnuShowType = new PanelToolButton("Show Type");
+        protected readonly CtrlListView m_listView = new CtrlListView
+        {
+            Dock = DockStyle.Fill,
+            AllowDrop = true,
+            View = View.List,
+            HideSelection = false,
+            SmallImageList = ControlIconList.Images
+        };
+
+        private readonly IMultiPanel m_parent;
+        private List<IListViewBindItem> m_bindItems = new List<IListViewBindItem>();
+
+        protected CtrlEntityListViewPanel(IMultiPanel parent)
+        {
+            m_parent = parent;
+            var toolStrip = new ToolStrip();
+            toolStrip.Items.AddRange(new ToolStripItem[]
+            {
+                m_mnuSortName, m_mnuSortType, m_mnuSortAsc, m_mnuSortDsc, m_mnuShowType
+            });
+            Controls.Add(m_listView);
+            Controls.Add(toolStrip);
+        }
+
+        public IEntityItem ParentEntity { get; private set; }
+
+        public EntityRelationType ParentRelation { get; private set; }
+
+        public IDictionary<EntityType, IList<EntityRelationType>> ChildPanelRelations => _GetChildPanelRelations();
+
+        public abstract EntityType PanelEntityType { get; }
+
+        public abstract EntityType ChildPanelDefaultEntityType { get; }
+
+        public abstract EntityRelationType ChildPanelDefaultRelationType { get; }
+
+        public abstract EntityComparer _GetEntityComparer();
+
+        public abstract IListViewBindItem _NewBindItem();
+
+        protected abstract PanelMenus _GetPanelMenus(IEntityItem parentEntity,
+            EntityRelationType parentRelation, IList<IEntityItem> selectedItems);
+
+        protected abstract IDictionary<EntityType, IList<EntityRelationType>> _GetChildPanelRelations();
+
+        protected abstract IList<ItemType> _GetPanelContentItems(IEntityItem parentEntity,
+            EntityRelationType parentRelation, IList<IEntityItem> selectedItems);
+
+        protected abstract DragDropEffects _GetDropEffect(object dropObj, IEntityItem destItem);
+
+        protected abstract IList<T> _LoadEntities(IEntityItem entityItem, EntityRelationType relationType);
+
+        public abstract void DeleteItem(IEntityItem entity);
+
+        protected abstract bool _HidePaste(CtrlListView control, ListViewParam param);
+
+        public abstract void EnableDisable(EntityType entityType, IList<Guid> ids, bool ifDisable);
+
+        /// <summary>
+        /// List the entities of the parent entity through the relation.
+        /// </summary>
+        public void LoadEntities(IEntityItem parentEntity, EntityRelationType parentRelation)
+        {
+            ParentEntity = parentEntity;
+            ParentRelation = parentRelation;
+            m_bindItems = new List<IListViewBindItem>();
+            foreach (var entity in _LoadEntities(parentEntity, parentRelation))
+            {
+                var bindItem = _NewBindItem();
+                bindItem.Entity = entity;
+                m_bindItems.Add(bindItem);
+            }
+            m_mnuShowType.Visible = _GetEntityComparer().ShowTypeOptions;
+            _ShowItems();
+        }
+
+        /// <summary>
+        /// Show the bind items in the comparer's order, disabled ones in grey.
+        /// </summary>
+        private void _ShowItems()
+        {
+            m_listView.BeginUpdate();
+            m_listView.Items.Clear();
+            foreach (var bindItem in m_bindItems.OrderBy(b => b, _GetEntityComparer()))
+            {
+                m_listView.Items.Add(new ListViewItem(bindItem.Text, bindItem.ImageIndex)
+                {
+                    Tag = bindItem,
+                    ForeColor = bindItem.Entity.Disabled ? SystemColors.GrayText : m_listView.ForeColor
+                });
+            }
+            m_listView.EndUpdate();
+        }
+    }
+}
