@@ -617,7 +617,7 @@ namespace PELDEBEX.Client.Entity
         /// Otherwise only the project name is shown.
         /// </summary>
         public override string Text => DisplaySort.ShowType && !string.IsNullOrEmpty(EntityItem.TypeName)
-            ? $"{EntityItem.TypeName} ({EntityItem.ProjectName}"
+            ? $"{EntityItem.TypeName} ({EntityItem.ProjectName})"
             : EntityItem.ProjectName;
     }
 }

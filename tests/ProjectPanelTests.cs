@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using PELDEBEX.Client;
 using PELDEBEX.Client.Access.Cache.Shared;
+using PELDEBEX.Client.Config;
 using PELDEBEX.Client.Entity;
 using PELDEBEX.Client.Framework.Business;
 using PELDEBEX.Client.Framework.Windows.ListView;
@@ -26,8 +27,11 @@ namespace PELDEBEX.Client.Tests
 
         public ProjectPanelTests()
         {
-            // Keep the saved sort of the tests away from the user's own.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "ProjectPanelTests"));
+            // Each test starts with no saved sort, in a folder of its own, not the user's.
+            var configHome = Path.Combine(Path.GetTempPath(), "ProjectPanelTests");
+            if (Directory.Exists(configHome)) Directory.Delete(configHome, true);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            _ResetSort();
             Global.Global.LoginUserId = LoginUserId;
             ProjectDB.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/projects.xml"));
             m_form = new MainForm();
@@ -35,14 +39,38 @@ namespace PELDEBEX.Client.Tests
             m_listView = m_panel.Controls.OfType<CtrlListView>().Single();
         }
 
+        private static void _ResetSort()
+        {
+            DisplaySort.SortByType = false;
+            DisplaySort.ShowType = false;
+            DisplaySort.IfArrangeAtoZ[EntityType.ProjectType] = true;
+        }
+
         public void Dispose()
         {
             m_form.Dispose();
         }
 
+        private static string[] _Texts(MainForm form)
+        {
+            return form.Controls.OfType<CtrlProjectPanel>().Single().Controls.OfType<CtrlListView>().Single()
+                .Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+        }
+
         private string[] _Texts()
         {
-            return m_listView.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+            return _Texts(m_form);
+        }
+
+        private static ToolStripButton _Button(MainForm form, string text)
+        {
+            return form.Controls.OfType<CtrlProjectPanel>().Single().Controls.OfType<ToolStrip>().Single()
+                .Items.OfType<ToolStripButton>().Single(b => b.Text == text);
+        }
+
+        private void _Press(string text)
+        {
+            _Button(m_form, text).PerformClick();
         }
 
         [Fact]
@@ -55,6 +83,49 @@ namespace PELDEBEX.Client.Tests
             Assert.Equal(expected, _Texts());
             Assert.Equal(6, m_listView.Items.Count);
             Assert.Equal(SystemColors.GrayText, m_listView.Items.Cast<ListViewItem>().Single(i => i.Text == "Office Move").ForeColor);
+        }
+    
+        [Fact]
+        public void SortButtonsSortByNameOrTypeInBothDirections()
+        {
+            _Press("Type");
+            Assert.Equal(new[] { "Annual Report", "Training", "Office Move", "Website", "Beta Program", "Customer Survey" }, _Texts());
+            _Press("Z-A");
+            Assert.Equal(new[] { "Customer Survey", "Beta Program", "Website", "Office Move", "Training", "Annual Report" }, _Texts());
+            Assert.False(_Button(m_form, "A-Z").Checked);
+            _Press("Name");
+            Assert.Equal(new[] { "Website", "Training", "Office Move", "Customer Survey", "Beta Program", "Annual Report" }, _Texts());
+            Assert.False(_Button(m_form, "Type").Checked);
+            _Press("A-Z");
+            Assert.Equal(new[] { "Annual Report", "Beta Program", "Customer Survey", "Office Move", "Training", "Website" }, _Texts());
+            Assert.True(_Button(m_form, "Name").Checked && _Button(m_form, "A-Z").Checked);
+        }
+
+        [Fact]
+        public void ShowTypePrefixesTheTypeOfTypedProjects()
+        {
+            _Press("Show Type");
+            Assert.Equal(new[] { "Annual Report", "Research (Beta Program)", "Research (Customer Survey)", "Internal (Office Move)", "Training", "Marketing (Website)" }, _Texts());
+            _Press("Show Type");
+            Assert.Equal("Website", _Texts().Last());
+        }
+
+        [Fact]
+        public void TheNextStartShowsTheSavedSortAndTypeDisplay()
+        {
+            _Press("Type");
+            _Press("Z-A");
+            _Press("Show Type");
+            var texts = _Texts();
+
+            // A new start: the settings come from the saved file alone.
+            _ResetSort();
+            typeof(DisplaySort).TypeInitializer.Invoke(null, null);
+            using (var form = new MainForm())
+            {
+                Assert.Equal(texts, _Texts(form));
+                Assert.True(_Button(form, "Type").Checked && _Button(form, "Z-A").Checked && _Button(form, "Show Type").Checked);
+            }
         }
     }
 }

@@ -160,6 +160,11 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
             });
             Controls.Add(m_listView);
             Controls.Add(toolStrip);
+            m_mnuSortName.Click += (sender, e) => _Sort(c => c.SortByType = false);
+            m_mnuSortType.Click += (sender, e) => _Sort(c => c.SortByType = true);
+            m_mnuSortAsc.Click += (sender, e) => _Sort(c => c.SortOrder = SortOrder.Ascending);
+            m_mnuSortDsc.Click += (sender, e) => _Sort(c => c.SortOrder = SortOrder.Descending);
+            m_mnuShowType.Click += (sender, e) => _Sort(c => c.ShowType = !c.ShowType);
         }
 
         public IEntityItem ParentEntity { get; private set; }
@@ -211,6 +216,24 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
                 m_bindItems.Add(bindItem);
             }
             m_mnuShowType.Visible = _GetEntityComparer().ShowTypeOptions;
+            m_mnuShowType.Down = _GetEntityComparer().ShowType;
+            _ShowItems();
+        }
+
+        /// <summary>
+        /// Change the comparer, press the buttons that match it, save it and show the list again.
+        /// The comparer reads the saved settings, so they are saved before sorting.
+        /// </summary>
+        private void _Sort(Action<EntityComparer> change)
+        {
+            var comparer = _GetEntityComparer();
+            change(comparer);
+            m_mnuSortName.Down = !comparer.SortByType;
+            m_mnuSortType.Down = comparer.SortByType;
+            m_mnuSortAsc.Down = (comparer.SortOrder == SortOrder.Ascending);
+            m_mnuSortDsc.Down = (comparer.SortOrder == SortOrder.Descending);
+            m_mnuShowType.Down = comparer.ShowType;
+            comparer.SaveConfig();
             _ShowItems();
         }
 
