@@ -42,8 +42,16 @@ namespace PELDEBEX.Client
             panel.LoadEntities(null, EntityRelationType.None);
         }
 
+        /// <summary>
+        /// One tab for each content item of the selection.
+        /// </summary>
         public void ShowContentItems(IList<ItemType> items)
         {
+            m_tabs.TabPages.Clear();
+            foreach (var item in items)
+            {
+                m_tabs.TabPages.Add(item.ToString(), item.ToString());
+            }
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -35,6 +37,7 @@ namespace PELDEBEX.Client.Tests
             Global.Global.LoginUserId = LoginUserId;
             ProjectDB.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/projects.xml"));
             m_form = new MainForm();
+            m_form.Show();
             m_panel = m_form.Controls.OfType<CtrlProjectPanel>().Single();
             m_listView = m_panel.Controls.OfType<CtrlListView>().Single();
         }
@@ -73,6 +76,50 @@ namespace PELDEBEX.Client.Tests
             _Button(m_form, text).PerformClick();
         }
 
+        private ListViewItem _Item(string text)
+        {
+            return m_listView.Items.Cast<ListViewItem>().Single(i => i.Text == text);
+        }
+
+        private void _Select(params string[] texts)
+        {
+            foreach (ListViewItem item in m_listView.Items)
+            {
+                item.Selected = texts.Contains(item.Text);
+            }
+        }
+
+        /// <summary>
+        /// Open the list's context menu and close it again, as a right click does.
+        /// </summary>
+        private ToolStripItemCollection _OpenMenu()
+        {
+            var menu = m_listView.ContextMenuStrip;
+            menu.Show(m_listView, Point.Empty);
+            menu.Close();
+            return menu.Items;
+        }
+
+        private HashSet<string> _EnabledCommands()
+        {
+            return new HashSet<string>(_OpenMenu().Cast<ToolStripItem>().Where(i => i.Enabled).Select(i => i.Name));
+        }
+
+        private string[] _Tabs()
+        {
+            return m_form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Select(p => p.Text).ToArray();
+        }
+
+        /// <summary>
+        /// A parent entity of another panel.
+        /// </summary>
+        private class ParentItem : IEntityItem
+        {
+            public Guid Id { get; set; }
+            public EntityType EntityType { get; set; }
+            public bool Disabled => false;
+        }
+
         [Fact]
         public void MainFormListsTheStoreInTheComparersOrder()
         {
@@ -82,7 +129,7 @@ namespace PELDEBEX.Client.Tests
 
             Assert.Equal(expected, _Texts());
             Assert.Equal(6, m_listView.Items.Count);
-            Assert.Equal(SystemColors.GrayText, m_listView.Items.Cast<ListViewItem>().Single(i => i.Text == "Office Move").ForeColor);
+            Assert.Equal(SystemColors.GrayText, _Item("Office Move").ForeColor);
         }
     
         [Fact]
@@ -126,6 +173,72 @@ namespace PELDEBEX.Client.Tests
                 Assert.Equal(texts, _Texts(form));
                 Assert.True(_Button(form, "Type").Checked && _Button(form, "Z-A").Checked && _Button(form, "Show Type").Checked);
             }
+        }
+    
+        [Fact]
+        public void CommandsFollowOwnerRightsSelectionAndParent()
+        {
+            _Select("Website");
+            Assert.Superset(new HashSet<string> { "Edit", "EditStatus", "EditPercentComplete", "Delete", "Cut", "Copy" }, _EnabledCommands());
+
+            _Select("Beta Program");
+            var enabled = _EnabledCommands();
+            Assert.DoesNotContain("Edit", enabled);
+            Assert.DoesNotContain("NewEmail", enabled);
+            _Select("Customer Survey");
+            Assert.Contains("Edit", _EnabledCommands());
+
+            _Select();
+            Assert.Empty(_EnabledCommands().Intersect(new[] { "Edit", "Delete", "Cut" }));
+
+            m_panel.LoadEntities(new ParentItem { Id = new Guid("6f1c2a40-0000-4000-8000-0000000000b1"), EntityType = EntityType.GroupType },
+                EntityRelationType.ProjectRefer);
+            _Select("Website");
+            enabled = _EnabledCommands();
+            Assert.DoesNotContain("Cut", enabled);
+            Assert.Contains("Copy", enabled);
+        }
+
+        [Fact]
+        public void SelectionShowsTheContentTabsOfOneProject()
+        {
+            _Select("Website");
+            Assert.Equal(new[] { "ItemFile", "ItemScan", "ItemObject", "ItemWebPage" }, _Tabs());
+            _Select("Annual Report");
+            Assert.Equal(new[] { "ItemFile", "ItemScan" }, _Tabs());
+            _Select("Annual Report", "Website");
+            Assert.Empty(_Tabs());
+        }
+
+        [Fact]
+        public void PasteOfFilesIsHiddenForAnotherOwnersProjectWithoutAllowSet()
+        {
+            _Select("Annual Report");
+            Clipboard.Clear();
+            Assert.True(_OpenMenu()["Paste"].Available);
+            Clipboard.SetFileDropList(new StringCollection { Path.GetTempFileName() });
+            Assert.False(_OpenMenu()["Paste"].Available);
+            _Select("Customer Survey");
+            Assert.True(_OpenMenu()["Paste"].Available);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedProject()
+        {
+            _Select("Training");
+            _OpenMenu()["Delete"].PerformClick();
+            Assert.Equal(new[] { "Annual Report", "Beta Program", "Customer Survey", "Office Move", "Website" }, _Texts());
+        }
+
+        [Fact]
+        public void EnableDisableGreysTheProjectAndRestoresIt()
+        {
+            _Select("Website");
+            _OpenMenu()["EnableDisable"].PerformClick();
+            Assert.Equal(SystemColors.GrayText, _Item("Website").ForeColor);
+            _Select("Website");
+            _OpenMenu()["EnableDisable"].PerformClick();
+            Assert.NotEqual(SystemColors.GrayText, _Item("Website").ForeColor);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -165,6 +166,18 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
             m_mnuSortAsc.Click += (sender, e) => _Sort(c => c.SortOrder = SortOrder.Ascending);
             m_mnuSortDsc.Click += (sender, e) => _Sort(c => c.SortOrder = SortOrder.Descending);
             m_mnuShowType.Click += (sender, e) => _Sort(c => c.ShowType = !c.ShowType);
+
+            var menu = new ContextMenuStrip();
+            foreach (var property in typeof(PanelMenus).GetProperties())
+            {
+                menu.Items.Add(new ToolStripMenuItem(property.Name) { Name = property.Name });
+            }
+            menu.Opening += _MenuOpening;
+            menu.Items[nameof(PanelMenus.Delete)].Click += _DeleteClick;
+            menu.Items[nameof(PanelMenus.EnableDisable)].Click += _EnableDisableClick;
+            m_listView.ContextMenuStrip = menu;
+            m_listView.SelectedIndexChanged += (sender, e) =>
+                m_parent.ShowContentItems(_GetPanelContentItems(ParentEntity, ParentRelation, _SelectedEntities()));
         }
 
         public IEntityItem ParentEntity { get; private set; }
@@ -235,6 +248,45 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
             m_mnuShowType.Down = comparer.ShowType;
             comparer.SaveConfig();
             _ShowItems();
+        }
+
+        private IList<IEntityItem> _SelectedEntities()
+        {
+            return m_listView.SelectedEntities.Select(b => b.Entity).ToList();
+        }
+
+        /// <summary>
+        /// Enable the commands that the selection allows; hide Paste where it may not paste.
+        /// </summary>
+        private void _MenuOpening(object sender, CancelEventArgs e)
+        {
+            var menu = (ContextMenuStrip)sender;
+            var menus = _GetPanelMenus(ParentEntity, ParentRelation, _SelectedEntities());
+            foreach (var property in typeof(PanelMenus).GetProperties())
+            {
+                menu.Items[property.Name].Enabled = (bool)property.GetValue(menus);
+            }
+            menu.Items[nameof(PanelMenus.Paste)].Visible = !_HidePaste(m_listView, new ListViewParam());
+        }
+
+        private void _DeleteClick(object sender, EventArgs e)
+        {
+            foreach (var entity in _SelectedEntities())
+            {
+                DeleteItem(entity);
+            }
+            LoadEntities(ParentEntity, ParentRelation);
+        }
+
+        /// <summary>
+        /// Disable the selection when its first entity is enabled, else enable it.
+        /// </summary>
+        private void _EnableDisableClick(object sender, EventArgs e)
+        {
+            var selected = _SelectedEntities();
+            if (selected.Count == 0) return;
+            EnableDisable(PanelEntityType, selected.Select(s => s.Id).ToList(), !selected[0].Disabled);
+            LoadEntities(ParentEntity, ParentRelation);
         }
 
         /// <summary>
