@@ -4,13 +4,18 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 using PELDEBEX.Client;
 using PELDEBEX.Client.Access.Cache.Shared;
 using PELDEBEX.Client.Config;
+using PELDEBEX.Client.DragDrop;
 using PELDEBEX.Client.Entity;
 using PELDEBEX.Client.Framework.Business;
+using PELDEBEX.Client.Framework.Documents.DocumentDepot.EventArgs;
+using PELDEBEX.Client.Framework.Email.Action.EventArgs;
+using PELDEBEX.Client.Framework.Main.BusinessPanel.DragItems;
 using PELDEBEX.Client.Framework.Windows.ListView;
 using Xunit;
 
@@ -108,6 +113,21 @@ namespace PELDEBEX.Client.Tests
         private string[] _Tabs()
         {
             return m_form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Select(p => p.Text).ToArray();
+        }
+
+        /// <summary>
+        /// Raise the list's DragOver with the data over the project of that text, or over empty
+        /// space for null.
+        /// </summary>
+        private DragDropEffects _DragOver(DataObject data, string text)
+        {
+            var point = (text == null)
+                ? new Point(m_listView.ClientSize.Width - 2, m_listView.ClientSize.Height - 2)
+                : _Item(text).Bounds.Location + new Size(4, 4);
+            point = m_listView.PointToScreen(point);
+            var e = new DragEventArgs(data, 0, point.X, point.Y, DragDropEffects.All, DragDropEffects.None);
+            typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_listView, new object[] { e });
+            return e.Effect;
         }
 
         /// <summary>
@@ -239,6 +259,43 @@ namespace PELDEBEX.Client.Tests
             _Select("Website");
             _OpenMenu()["EnableDisable"].PerformClick();
             Assert.NotEqual(SystemColors.GrayText, _Item("Website").ForeColor);
+        }
+    
+        [Fact]
+        public void DraggedEntitiesAreLinkedToAProjectWhenTheyHaveAChildRelation()
+        {
+            var contact = new DataObject(new EntityDragItem { EntityType = EntityType.ContType, DragDropAction = DragDropActionType.DragDropMove });
+            Assert.Equal(DragDropEffects.Link, _DragOver(contact, "Website"));
+            Assert.Equal(DragDropEffects.None, _DragOver(contact, null));
+            var project = new DataObject(new EntityDragItem { EntityType = EntityType.ProjectType, DragDropAction = DragDropActionType.DragDropLink });
+            Assert.Equal(DragDropEffects.None, _DragOver(project, "Website"));
+        }
+
+        [Fact]
+        public void DraggedFilesAreCopiedToAProjectUnlessTheParentRelationIsProjectRefer()
+        {
+            var files = new DataObject(DataFormats.FileDrop, new[] { Path.GetTempFileName() });
+            Assert.Equal(DragDropEffects.Copy, _DragOver(files, "Website"));
+            Assert.Equal(DragDropEffects.None, _DragOver(files, null));
+
+            m_panel.LoadEntities(new ParentItem { Id = new Guid("6f1c2a40-0000-4000-8000-0000000000a1"), EntityType = EntityType.AcctType },
+                EntityRelationType.ProjectRefer);
+            Assert.Equal(DragDropEffects.None, _DragOver(files, "Customer Survey"));
+        }
+
+        [Fact]
+        public void DraggedItemsGiveTheActionsTheirSourceAllows()
+        {
+            var email = new DataObject(new DragItem<NewEmailEventArgs>
+            {
+                DragDropAction = DragDropActionType.DragDropMove | DragDropActionType.DragDropLink | DragDropActionType.DragDropCopy,
+                ListViews = { new NewEmailEventArgs { IsKnown = true } }
+            });
+            Assert.Equal(DragDropEffects.None, _DragOver(email, null));
+            Assert.Equal(DragDropEffects.Move | DragDropEffects.Link, _DragOver(email, "Website"));
+
+            var depot = new DataObject(new DragItem<DepotItem> { DragDropAction = DragDropActionType.DragDropCopy });
+            Assert.Equal(DragDropEffects.Copy, _DragOver(depot, "Website"));
         }
     }
 }

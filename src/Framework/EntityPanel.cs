@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
+using PELDEBEX.Client.DragDrop;
 using PELDEBEX.Client.Framework.Business;
 using PELDEBEX.Client.Framework.DragDrop;
 using PELDEBEX.Client.Framework.Entity.EntityPanel.Types;
@@ -178,6 +179,8 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
             m_listView.ContextMenuStrip = menu;
             m_listView.SelectedIndexChanged += (sender, e) =>
                 m_parent.ShowContentItems(_GetPanelContentItems(ParentEntity, ParentRelation, _SelectedEntities()));
+            m_listView.DragEnter += _DragOver;
+            m_listView.DragOver += _DragOver;
         }
 
         public IEntityItem ParentEntity { get; private set; }
@@ -287,6 +290,23 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
             if (selected.Count == 0) return;
             EnableDisable(PanelEntityType, selected.Select(s => s.Id).ToList(), !selected[0].Disabled);
             LoadEntities(ParentEntity, ParentRelation);
+        }
+
+        /// <summary>
+        /// The effect of dropping the dragged object on the entity under the pointer, or on no
+        /// entity.
+        /// </summary>
+        private void _DragOver(object sender, DragEventArgs e)
+        {
+            var dropObj = Facade.GetDragObject(e.Data);
+            if (dropObj == null)
+            {
+                e.Effect = DragDropEffects.None;
+                return;
+            }
+            var point = m_listView.PointToClient(new Point(e.X, e.Y));
+            var row = m_listView.GetItemAt(point.X, point.Y);
+            e.Effect = _GetDropEffect(dropObj, ((IListViewBindItem)row?.Tag)?.Entity);
         }
 
         /// <summary>
