@@ -139,8 +139,8 @@ namespace PELDEBEX.Client.Framework.Entity.EntityPanel
         protected readonly PanelToolButton m_mnuSortType = new PanelToolButton("Type");
         protected readonly PanelToolButton m_mnuSortAsc = new PanelToolButton("A-Z");
         protected readonly PanelToolButton m_mnuSortDsc = new PanelToolButton("Z-A");
-        protected readonly PanelToolButton m_mnuShowType = new PanelToolButton("Show Type");
-        protected readonly CtrlListView m_listView = new CtrlListView
+        private readonly PanelToolButton m_mnuShowType = new PanelToolButton("Show Type");
+        private readonly CtrlListView m_listView = new CtrlListView
         {
             Dock = DockStyle.Fill,
             AllowDrop = true,
