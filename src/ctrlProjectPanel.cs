@@ -291,7 +291,7 @@ namespace PELDEBEX.Client.Entity
                     panelContent.Add(ItemType.BULK_EMAIL_CAMPAIGN);
                 if (Global.Global.IsEnabled(ClientFeatureType.Email)
                     && project.ShareProjectParticipants
-                    && project.PermittedTabs.IsAllowed(TabsEnum.DOCUMENT))
+                    && project.PermittedTabs.IsAllowed(TabsEnum.EMAIL))
                     panelContent.Add(ItemType.EMAIL);
                 if ((Global.Global.IsEnabled(ClientFeatureType.CallLog)
                     || Global.Global.IsEnabled(ClientFeatureType.UniRM))
@@ -360,11 +360,12 @@ namespace PELDEBEX.Client.Entity
                 if (ParentRelation == EntityRelationType.PROJECT_RELATION)
                     return DragDropEffects.None;
 
-                NewEmailEventArgs[] values = (NewEmailEventArgs[])dropObj;
+                NewEmailEventArgs[] values = dropObj as NewEmailEventArgs[];
                 // Only the first dropped email is checked. Dropping a known email on empty space
                 // is refused, so a known item is linked only onto a project. Dropping an unknown
-                // one on empty space gives Link.
-                if (values[0].IsKnown && (destItem == null))
+                // one on empty space gives Link. A single EmailDragItem carries no argument array
+                // and, like the other content types, needs a target project.
+                if (((values == null) || values[0].IsKnown) && (destItem == null))
                     return DragDropEffects.None;
 
                 return DragDropEffects.Link;
@@ -411,10 +412,10 @@ namespace PELDEBEX.Client.Entity
                 if (ParentRelation == EntityRelationType.PROJECT_RELATION)
                     return DragDropEffects.None;
 
-                // Phone drops follow the same rule as email. A known first entry needs a target
-                // project.
-                NewPhoneEventArgs[] values = (NewPhoneEventArgs[])dropObj;
-                if (values[0].IsKnown && (destItem == null))
+                // Phone drops follow the same rule as email. A known first entry, or a single
+                // PhoneDragItem, needs a target project.
+                NewPhoneEventArgs[] values = dropObj as NewPhoneEventArgs[];
+                if (((values == null) || values[0].IsKnown) && (destItem == null))
                     return DragDropEffects.None;
 
                 return DragDropEffects.Link;
