@@ -128,7 +128,7 @@ namespace PELDEBEX.Client.Entity
             {
                 var projectItem = (ProjectItem)item;
                 if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                    ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowEmail) == 0)
+                    (projectItem.AllowItemPanels & ProjectCreate.AllowEmail) == 0)
                 {
                     newEmailAllow = false;
                     break;
@@ -144,7 +144,7 @@ namespace PELDEBEX.Client.Entity
             {
                 var projectItem = (ProjectItem)item;
                 if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                    ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowAppointment) == 0)
+                    (projectItem.AllowItemPanels & ProjectCreate.AllowAppointment) == 0)
                 {
                     newAppointmentAllow = false;
                     break;
@@ -157,7 +157,7 @@ namespace PELDEBEX.Client.Entity
             {
                 var projectItem = (ProjectItem)item;
                 if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                    ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowNote) == 0)
+                    (projectItem.AllowItemPanels & ProjectCreate.AllowNote) == 0)
                 {
                     newNoteAllow = false;
                     break;
@@ -171,7 +171,7 @@ namespace PELDEBEX.Client.Entity
             {
                 var projectItem = (ProjectItem)item;
                 if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                    ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowTask) == 0)
+                    (projectItem.AllowItemPanels & ProjectCreate.AllowTask) == 0)
                 {
                     newTaskAllow = false;
                     break;
@@ -187,7 +187,7 @@ namespace PELDEBEX.Client.Entity
             {
                 var projectItem = (ProjectItem)item;
                 if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                    ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowOpp) == 0)
+                    (projectItem.AllowItemPanels & ProjectCreate.AllowOpp) == 0)
                 {
                     newOpportunityAllow = false;
                     break;
@@ -266,33 +266,33 @@ namespace PELDEBEX.Client.Entity
             else
             {
                 if (Global.Global.IsEnabled(ClientFeatureType.Emails)
-                    && (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowEmail) > 0))
+                    && ((projectItem.AllowItemPanels & ProjectCreate.AllowEmail) > 0))
                 {
                     result.Add(ItemType.ItemEmail);
                 }
 
                 if (Global.Global.IsEnabled(ClientFeatureType.Tasks)
-                    && (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowSet) > 0))
+                    && ((projectItem.AllowItemPanels & ProjectCreate.AllowSet) > 0))
                 {
                     result.Add(ItemType.ItemTask);
                 }
                 if (Global.Global.IsEnabled(ClientFeatureType.Appointments)
-                    && (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowAppointment) > 0))
+                    && ((projectItem.AllowItemPanels & ProjectCreate.AllowAppointment) > 0))
                 {
                     result.Add(ItemType.ItemSchedule);
                 }
                 if (Global.Global.IsEnabled(ClientFeatureType.Notes)
-                    && (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowNote) > 0))
+                    && ((projectItem.AllowItemPanels & ProjectCreate.AllowNote) > 0))
                 {
                     result.Add(ItemType.ItemNote);
                 }
                 // For non-owners, scan and object tabs are tied to the AllowTask and AllowOpp
                 // bits. The web page tab is never added for them.
-                if (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowTask) > 0)
+                if ((projectItem.AllowItemPanels & ProjectCreate.AllowTask) > 0)
                 {
                     result.Add(ItemType.ItemScan);
                 }
-                if (((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowOpp) > 0)
+                if ((projectItem.AllowItemPanels & ProjectCreate.AllowOpp) > 0)
                 {
                     result.Add(ItemType.ItemObject);
                 }
@@ -484,7 +484,7 @@ namespace PELDEBEX.Client.Entity
                     ProjectItem projectItem =
                         ProjectDB.ProjectFromProjectId(entity.Entity.Id);
                     if (projectItem.OwnerId != Global.Global.LoginUserId &&
-                        ((int)projectItem.AllowItemPanels & (int)ProjectCreate.AllowSet) == 0)
+                        (projectItem.AllowItemPanels & ProjectCreate.AllowSet) == 0)
                     {
                         result = true;
                         break;
