@@ -115,7 +115,7 @@ namespace PELDEBEX.Client.Entity
 
             // The same rule repeats below for each tab-bound command. The flag is reset to true
             // before every loop, so one command's result never carries into the next.
-            bool evenArgument = true;
+            bool tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 // A project authored by the login user always passes this check. Any other project
@@ -124,99 +124,99 @@ namespace PELDEBEX.Client.Entity
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.EMAIL)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
             // These AND into the values set above, so a command already off from a
             // licensed-feature check or an empty selection stays off. For two selected projects
             // where only one permits email, both New Email and New Bulk Email end up false.
-            menus.NewBulkEmail = menus.NewBulkEmail && evenArgument;
-            menus.NewEmail = menus.NewEmail && evenArgument;
+            menus.NewBulkEmail = menus.NewBulkEmail && tabAllowed;
+            menus.NewEmail = menus.NewEmail && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.APPOINTMENTS)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.NewAppointment = menus.NewAppointment && evenArgument;
+            menus.NewAppointment = menus.NewAppointment && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.NOTES)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.NewNote = menus.NewNote && evenArgument;
+            menus.NewNote = menus.NewNote && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.RECORDINGS)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.NewRecording = menus.NewRecording && evenArgument;
+            menus.NewRecording = menus.NewRecording && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.EDIT_STATUS)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.EditStatus = menus.EditStatus && evenArgument;
+            menus.EditStatus = menus.EditStatus && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.EDIT_PERCENT_COMPLETED)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.EditPercentComplete = menus.EditPercentComplete && evenArgument;
+            menus.EditPercentComplete = menus.EditPercentComplete && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.TASK)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.NewTask = menus.NewTask && evenArgument;
+            menus.NewTask = menus.NewTask && tabAllowed;
 
-            evenArgument = true;
+            tabAllowed = true;
             foreach (ProjectItem project in selectedItems)
             {
                 if (project.AuthorId != Global.Global.LoginUserId)
                     if (!(project.ShareProjectParticipants && project.PermittedTabs.IsAllowed(TabsEnum.OPPORTUNITY)))
                     {
-                        evenArgument = false;
+                        tabAllowed = false;
                         break;
                     }
             }
-            menus.NewOpportunity = menus.NewOpportunity && evenArgument;
+            menus.NewOpportunity = menus.NewOpportunity && tabAllowed;
 
             return menus;
         }
