@@ -103,11 +103,10 @@ namespace PELDEBEX.Client.Entity
                 }
             menus.Edit = menus.Edit && editPermission;
 
-            EntityRelationType relationType = parentRelation;
             // Delete and Cut follow the participant rule only when the panel shows projects
             // through a project relation. Under other parents they depend on selection size and
             // delete permission alone.
-            if (EntityRelationType.PROJECT_RELATION == relationType)
+            if (EntityRelationType.PROJECT_RELATION == parentRelation)
             {
                 menus.Delete = menus.Delete && editPermission;
                 menus.Cut = menus.Cut && editPermission;
@@ -504,7 +503,6 @@ namespace PELDEBEX.Client.Entity
             if (pasteControl.SelectedItems.Count == 0)
                 return false;
 
-            Type type = Facade.getPasteType(pasteControl, param);
             // Only file pastes from the shell are checked. Every other paste type stays visible.
             if (Facade.getPasteType(pasteControl, param) == typeof(Framework.Windows.DragItems.OleFileDragItem))
             {
