@@ -44,7 +44,7 @@ namespace PELDEBEX.Client.Entity
         /// Builds the command set for the current selection. The first pass sets each command from
         /// licence features and selection size. Later passes can only turn commands off.
         /// </summary>
-        protected override Framework.Entity.EntityPanel.Types.PanelMenus _GetPanelMenus(Framework.Business.IEntityItem parentEntity, EntityRelationType parentRelation, Framework.Business.IEntityItem[] selectedItems)
+        protected override PanelMenus _GetPanelMenus(IEntityItem parentEntity, EntityRelationType parentRelation, IEntityItem[] selectedItems)
         {
             PanelMenus menus = new PanelMenus();
             #region New
@@ -70,7 +70,7 @@ namespace PELDEBEX.Client.Entity
             #endregion
 
             menus.Add = true;
-            menus.Edit = !(selectedItems.Length < 1);
+            menus.Edit = (selectedItems.Length > 0);
             menus.EditStatus = (selectedItems.Length == 1);
             menus.EditPercentComplete = (selectedItems.Length == 1);
             // Deleting needs a selection plus either the delete-entity permission or administrator
@@ -324,7 +324,7 @@ namespace PELDEBEX.Client.Entity
         /// Returns the drop effect for an object dragged over this panel. destItem is null when the
         /// pointer is over empty space.
         /// </summary>
-        protected override System.Windows.Forms.DragDropEffects _GetDropEffect(object dropObj, IEntityItem destItem)
+        protected override DragDropEffects _GetDropEffect(object dropObj, IEntityItem destItem)
         {
             Type type = dropObj.GetType();
             if ((type == typeof(EntityDragItem))
